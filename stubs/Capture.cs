@@ -1,6 +1,4 @@
-// Stand-in for Emgu CV's camera capture: camera N plays the image files, sorted by name, of the N-th camera folder
-// (see DsDevice). Each newly opened Capture shows the next file of its folder, wrapping around, as if the board
-// had been moved between snapshots.
+// Stand-in for Emgu CV's camera capture: camera N plays the image files of the N-th camera folder (see README).
 using System;
 using System.Collections.Generic;
 using System.Drawing;

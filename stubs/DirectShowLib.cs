@@ -1,5 +1,4 @@
-// Stand-in for DirectShowLib's list of video input devices: the devices are the stand-in cameras, the subfolders,
-// sorted by name, of the folder named by the environment variable STUB_CAMERAS (default: "cameras" beside the exe).
+// Stand-in for DirectShowLib's list of video input devices: the stand-in cameras' folders (see README).
 using System;
 using System.IO;
 

@@ -30,8 +30,8 @@ namespace Emgu.CV
             m_data = data ?? new byte[width * height * Channels];
         }
 
-        public int Width { get; private set; }
-        public int Height { get; private set; }
+        public int Width { get; }
+        public int Height { get; }
         internal int Channels { get { return typeof(TColor) == typeof(Gray) ? 1 : 3; } }
 
         public Image<TOtherColor, TOtherDepth> Convert<TOtherColor, TOtherDepth>()
@@ -40,7 +40,6 @@ namespace Emgu.CV
             int from = Channels, to = result.Channels;
             for (int p = 0; p < Width * Height; ++p)
             {
-                // ITU-R BT.601 luma from blue, green, red
                 byte gray = from == 1 ? m_data[p]
                     : (byte)((114 * m_data[3 * p] + 587 * m_data[3 * p + 1] + 299 * m_data[3 * p + 2] + 500) / 1000);
                 for (int c = 0; c < to; ++c)
@@ -49,6 +48,11 @@ namespace Emgu.CV
                 }
             }
             return result;
+        }
+
+        public Image<TColor, TDepth> Copy()
+        {
+            return new Image<TColor, TDepth>(Width, Height, (byte[])m_data.Clone());
         }
 
         public Bitmap Bitmap
