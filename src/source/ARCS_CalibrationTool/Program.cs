@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Drawing;
+using System.Xml;
 using DirectShowLib;
 using Emgu.CV;
+using Emgu.CV.CvEnum;
 using Emgu.CV.UI;
 using Emgu.CV.Structure;
 
@@ -44,6 +47,8 @@ namespace ARCS_CalibrationTool
         private static int m_selectedCameraIndex;
         private static string m_selectedCameraName;
         private static bool m_isCameraSelected = false;
+        private static IntrinsicCameraParameters m_intrinsicParameters = null;
+        private static Double m_reprojectionError = 0.0;
 
         // frame viewer for taking snapshots
         private static ImageViewer m_snapshotViewer = null;
@@ -328,27 +333,120 @@ namespace ARCS_CalibrationTool
                     break;
 
                 case eOpCode.LIST_SNAPSHOTS:
+                    _listImages(m_snapshots, "Snapshot");
                     break;
 
                 case eOpCode.SHOW_SNAPSHOT:
+                    _showImage(m_snapshots, "Snapshot");
                     break;
 
                 case eOpCode.REMOVE_SNAPSHOT:
+                    {
+                        int snapshotId = _readImageId(m_snapshots, "Snapshot");
+                        if (snapshotId < 0)
+                        {
+                            break;
+                        }
+                        m_snapshots.RemoveAt(snapshotId);
+                        Console.WriteLine("\nDone.\n");
+                    }
                     break;
 
                 case eOpCode.CALIBRATE:
+                    {
+                        if (m_isPatternSet == false || m_snapshots.Count == 0)
+                        {
+                            Console.WriteLine("ERROR!: Cannot calibrate, pattern or snapshots not set!");
+                            break;
+                        }
+                        Console.WriteLine("\nCalibrating camera...\n");
+
+                        // the inner corners of the board, and their places on it (cm, z = 0)
+                        Size patternSize = new Size(m_numPatternCellsX - 1, m_numPatternCellsY - 1);
+                        MCvPoint3D32f[] boardPoints = new MCvPoint3D32f[patternSize.Width * patternSize.Height];
+                        for (int p = 0; p < boardPoints.Length; ++p)
+                        {
+                            boardPoints[p] = new MCvPoint3D32f((float)(p % patternSize.Width * m_patternWidth / m_numPatternCellsX),
+                                                               (float)(p / patternSize.Width * m_patternHeight / m_numPatternCellsY), 0.0f);
+                        }
+
+                        List<MCvPoint3D32f[]> objectPoints = new List<MCvPoint3D32f[]>();
+                        List<PointF[]> imagePoints = new List<PointF[]>();
+                        m_cornershots.Clear();
+                        for (int s = 0; s < m_snapshots.Count; ++s)
+                        {
+                            PointF[] corners = CameraCalibration.FindChessboardCorners(m_snapshots[s], patternSize,
+                                CALIB_CB_TYPE.ADAPTIVE_THRESH | CALIB_CB_TYPE.NORMALIZE_IMAGE);
+                            if (corners == null)
+                            {
+                                Console.WriteLine("Pattern not found in snapshot with id: " + s + ", skipped.");
+                                continue;
+                            }
+                            Image<Gray, Byte> cornershot = m_snapshots[s].Copy();
+                            CameraCalibration.DrawChessboardCorners(cornershot, patternSize, corners);
+                            m_cornershots.Add(cornershot);
+                            objectPoints.Add(boardPoints);
+                            imagePoints.Add(corners);
+                        }
+                        if (imagePoints.Count == 0)
+                        {
+                            Console.WriteLine("ERROR!: Pattern not found in any snapshot, camera not calibrated!");
+                            break;
+                        }
+
+                        ExtrinsicCameraParameters[] extrinsicParameters;
+                        m_intrinsicParameters = new IntrinsicCameraParameters();
+                        m_reprojectionError = CameraCalibration.CalibrateCamera(objectPoints.ToArray(), imagePoints.ToArray(),
+                            new Size(m_snapshots[0].Width, m_snapshots[0].Height), m_intrinsicParameters, CALIB_TYPE.DEFAULT,
+                            out extrinsicParameters);
+                        m_isCalibrated = true;
+                        Console.WriteLine("Reprojection error: " + m_reprojectionError);
+                        Console.WriteLine("\nDone.\n");
+                    }
                     break;
 
                 case eOpCode.SHOW_CALIBRATION:
+                    {
+                        if (m_isCalibrated == false)
+                        {
+                            Console.WriteLine("ERROR!: No calibration to display, camera not calibrated!");
+                            break;
+                        }
+                        Console.WriteLine("\nDisplaying calibration...\n");
+                        Console.WriteLine("Camera matrix:\n" + _matrixString(m_intrinsicParameters.IntrinsicMatrix, "\n"));
+                        Console.WriteLine("Distortion coefficients: " + _matrixString(m_intrinsicParameters.DistortionCoeffs, " "));
+                        Console.WriteLine("Reprojection error: " + m_reprojectionError);
+                        Console.WriteLine("\nDone.\n");
+                    }
                     break;
 
                 case eOpCode.SAVE_CALIBRATION:
+                    {
+                        if (m_isCalibrated == false)
+                        {
+                            Console.WriteLine("ERROR!: No calibration to save, camera not calibrated!");
+                            break;
+                        }
+                        Console.WriteLine("\nSaving calibration...\n");
+                        using (XmlWriter writer = XmlWriter.Create(m_calibrationFile, new XmlWriterSettings { Indent = true }))
+                        {
+                            writer.WriteStartElement("CameraParameters");
+                            writer.WriteElementString("CameraMatrix", _matrixString(m_intrinsicParameters.IntrinsicMatrix, " "));
+                            writer.WriteElementString("DistortionCoeffs", _matrixString(m_intrinsicParameters.DistortionCoeffs, " "));
+                            writer.WriteElementString("ReprojectionError", XmlConvert.ToString(m_reprojectionError));
+                            writer.WriteEndElement();
+                        }
+                        Console.WriteLine("Calibration saved to: " + System.IO.Path.GetFullPath(m_calibrationFile));
+                        Console.WriteLine("\nDone.\n");
+                    }
                     break;
 
                 case eOpCode.LIST_CORNER_IMAGES:
+                    _listImages(m_cornershots, "Corner image");
                     break;
 
                 case eOpCode.SHOW_CORNER_IMAGE:
+                    _showImage(m_cornershots, "Corner image");
                     break;
 
                 case eOpCode.EXIT:
@@ -380,6 +478,58 @@ namespace ARCS_CalibrationTool
                 ++index;
             }
             return cameras;
+        }
+        private static void _listImages(List<Image<Gray, Byte>> images, String name)
+        {
+            for (int id = 0; id < images.Count; ++id)
+            {
+                Console.WriteLine(name + " with id: " + id + " size: " + images[id].Width + "x" + images[id].Height);
+            }
+            Console.WriteLine("\nDone.\n");
+        }
+        private static void _showImage(List<Image<Gray, Byte>> images, String name)
+        {
+            int id = _readImageId(images, name);
+            if (id >= 0)
+            {
+                ImageViewer.Show(images[id], name + " " + id);
+                Console.WriteLine("\nDone.\n");
+            }
+        }
+        // asks for the id of one of the images; on an invalid or out-of-range id, says so and returns -1
+        private static int _readImageId(List<Image<Gray, Byte>> images, String name)
+        {
+            Console.Write("Enter " + name.ToLower() + " id: ");
+            int id = 0;
+            try
+            {
+                id = Convert.ToInt32(Console.ReadLine());
+            }
+            catch (Exception)
+            {
+                Console.WriteLine("ERROR!: Invalid id!");
+                return -1;
+            }
+
+            if (id < 0 || id >= images.Count)
+            {
+                Console.WriteLine("ERROR!: Selected " + name.ToLower() + " id not within range!");
+                return -1;
+            }
+            return id;
+        }
+        // the values of a matrix, separated by spaces, and its rows by the given text
+        private static String _matrixString(Matrix<double> matrix, String rowSeparator)
+        {
+            String[] rows = new String[matrix.Rows];
+            for (int row = 0; row < matrix.Rows; ++row)
+            {
+                for (int col = 0; col < matrix.Cols; ++col)
+                {
+                    rows[row] += (col == 0 ? "" : " ") + XmlConvert.ToString(matrix[row, col]);
+                }
+            }
+            return String.Join(rowSeparator, rows);
         }
         private static void snapshotVideoStreamEvent(object sender, EventArgs e)
         {
