@@ -1,4 +1,4 @@
-// Stand-in for Emgu CV's image types: 8-bit images in Bgr or Gray, with the pixels in rows, as Emgu keeps them.
+// Stand-in for Emgu CV's image types: 8-bit images in Bgr or Gray, their pixels row after row.
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
