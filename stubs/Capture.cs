@@ -7,7 +7,7 @@ using Emgu.CV.Structure;
 
 namespace Emgu.CV
 {
-    public class Capture
+    public class Capture : IDisposable
     {
         private static readonly Dictionary<string, int> s_nextFile = new Dictionary<string, int>();
         private readonly Image<Bgr, Byte> m_frame;
@@ -30,6 +30,11 @@ namespace Emgu.CV
         public Image<Bgr, Byte> QueryFrame()
         {
             return m_frame;
+        }
+
+        // the stand-in holds no device to release
+        public void Dispose()
+        {
         }
     }
 }

@@ -327,6 +327,8 @@ namespace ARCS_CalibrationTool
 
                         // show the viewer
                         m_snapshotViewer.ShowDialog();
+                        System.Windows.Forms.Application.Idle -= new EventHandler(snapshotVideoStreamEvent);
+                        m_snapshotCapture.Dispose();
 
                         Console.WriteLine("\nDone.\n");
                     }
