@@ -120,10 +120,13 @@ namespace ARCS_CalibrationTool.Tests
         public void Calibrate_NeedsPattern_FindsTheRenderingCameraInTheSixFrames_ShowsAndSavesIt()
         {
             string file = Path.GetTempFileName();
-            string output = Run("13\n14\n1\n0\n8\n8\n8\n8\n8\n8\n12\n4\n22.5\n15\n9\n6\n9\n12\n13\n14\n15", 6, args: "-cf " + file);
+            string output = Run("13\n14\n1\n0\n8\n8\n8\n8\n8\n8\n12\n4\n7.5\n5\n3\n6\n12\n4\n22.5\n15\n9\n6\n9\n12\n13\n14\n6\n" + file
+                + "\n14\n15", 6, args: "-cf " + Path.Combine(file, "in-a-file.xml"));
             Assert.Contains("ERROR!: No calibration to display, camera not calibrated!", output);
             Assert.Contains("ERROR!: No calibration to save, camera not calibrated!", output);
             Assert.Contains("ERROR!: Cannot calibrate, pattern or snapshots not set!", output);
+            Assert.Contains("ERROR!: Cannot calibrate, pattern needs at least 4 cells in each direction!", output);
+            Assert.Contains("ERROR!: Cannot save calibration, ", output);
             Assert.Contains("Snapshot with id: 5 size: 640x480", output);
             Assert.Contains("Corner image with id: 5 size: 640x480", output);
             string[] values = XDocument.Load(file).Root.Element("CameraMatrix").Value.Split(' ');

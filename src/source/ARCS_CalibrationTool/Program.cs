@@ -361,6 +361,11 @@ namespace ARCS_CalibrationTool
                             Console.WriteLine("ERROR!: Cannot calibrate, pattern or snapshots not set!");
                             break;
                         }
+                        if (m_numPatternCellsX < 4 || m_numPatternCellsY < 4)
+                        {
+                            Console.WriteLine("ERROR!: Cannot calibrate, pattern needs at least 4 cells in each direction!");
+                            break;
+                        }
                         Console.WriteLine("\nCalibrating camera...\n");
 
                         // the inner corners of the board, and their places on it (cm, z = 0)
@@ -430,13 +435,21 @@ namespace ARCS_CalibrationTool
                             break;
                         }
                         Console.WriteLine("\nSaving calibration...\n");
-                        using (XmlWriter writer = XmlWriter.Create(m_calibrationFile, new XmlWriterSettings { Indent = true }))
+                        try
                         {
-                            writer.WriteStartElement("CameraParameters");
-                            writer.WriteElementString("CameraMatrix", _matrixString(m_intrinsicParameters.IntrinsicMatrix, " "));
-                            writer.WriteElementString("DistortionCoeffs", _matrixString(m_intrinsicParameters.DistortionCoeffs, " "));
-                            writer.WriteElementString("ReprojectionError", XmlConvert.ToString(m_reprojectionError));
-                            writer.WriteEndElement();
+                            using (XmlWriter writer = XmlWriter.Create(m_calibrationFile, new XmlWriterSettings { Indent = true }))
+                            {
+                                writer.WriteStartElement("CameraParameters");
+                                writer.WriteElementString("CameraMatrix", _matrixString(m_intrinsicParameters.IntrinsicMatrix, " "));
+                                writer.WriteElementString("DistortionCoeffs", _matrixString(m_intrinsicParameters.DistortionCoeffs, " "));
+                                writer.WriteElementString("ReprojectionError", XmlConvert.ToString(m_reprojectionError));
+                                writer.WriteEndElement();
+                            }
+                        }
+                        catch (Exception e)
+                        {
+                            Console.WriteLine("ERROR!: Cannot save calibration, " + e.Message);
+                            break;
                         }
                         Console.WriteLine("Calibration saved to: " + System.IO.Path.GetFullPath(m_calibrationFile));
                         Console.WriteLine("\nDone.\n");
