@@ -18,9 +18,9 @@ namespace ARCS_CalibrationTool.Tests
         private static readonly string Exe = Path.Combine(AppContext.BaseDirectory, "../../../../src/source/ARCS_CalibrationTool/bin",
             new DirectoryInfo(AppContext.BaseDirectory).Parent.Name, "net48/ARCS_CalibrationTool.exe");
 
-        // Runs the built program under mono with the menu input typed, then 17 (exit); answers each of the given number
-        // of viewer windows with Return and closes it, and notes its title in the output as "[viewer] TITLE".
-        private static string Run(string input, int windows = 0, string cameras = null, string args = "")
+        // Runs the built program under mono with the menu input typed, then the exit choice (none: the input ends);
+        // answers each of the given number of viewer windows with Return and closes it, and notes its title in the output as "[viewer] TITLE".
+        private static string Run(string input, int windows = 0, string cameras = null, string args = "", string exit = "17")
         {
             ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Exe + "\" " + args)
             {
@@ -35,7 +35,7 @@ namespace ARCS_CalibrationTool.Tests
             StringBuilder output = new StringBuilder();
             program.OutputDataReceived += (sender, e) => { lock (output) output.AppendLine(e.Data); };
             program.BeginOutputReadLine();
-            program.StandardInput.Write(input + "\n17\n");
+            program.StandardInput.Write(input + "\n" + exit + "\n");
             program.StandardInput.Close();
             try
             {
@@ -78,9 +78,9 @@ namespace ARCS_CalibrationTool.Tests
         }
 
         [Fact]
-        public void ListCameras_ListsTheCameraFolders()
+        public void ListCameras_ListsTheCameraFolders_EndOfInputExits()
         {
-            Assert.Contains("0. board-cam", Run("2"));
+            Assert.Contains("0. board-cam", Run("2", exit: ""));
         }
 
         [Fact]

@@ -127,7 +127,8 @@ namespace ARCS_CalibrationTool
                 Console.Write("Please make a choice and press enter: ");
                 try
                 {
-                    opCode = (eOpCode)Convert.ToInt32(Console.ReadLine());
+                    String choice = Console.ReadLine();
+                    opCode = (choice == null) ? eOpCode.EXIT : (eOpCode)Convert.ToInt32(choice);
                 }
                 catch (Exception)
                 {
